@@ -31,12 +31,14 @@ namespace torranor.client
                 return;
             }
 
+            ConfigManager.Instance.CreateDb();
             _mainForm = new Main();
             // Reading Handle forces the window handle to be created before the event object is
             // bound to the form.
             IntPtr hWnd = _mainForm.Handle;
             _mainForm.eventSignalled = new EventSignalledHandler(_mainForm.evnt_EventSignalled);
             evnt.SetObject(_mainForm);
+            SetupNotifyIcon();
 
             // ShowDialog blocks until the form closes; Application.Run then keeps the process
             // alive with no form.

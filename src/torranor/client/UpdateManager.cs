@@ -265,10 +265,8 @@ namespace torranor.client
                     double sendRate = reader.GetDouble(4);
                     double recvRate = reader.GetDouble(5);
 
-                    // The rates are summed crosswise, send into the receive total and receive into
-                    // the send total.
-                    tick.DataRecvRate += sendRate;
-                    tick.DataSendRate += recvRate;
+                    tick.DataSendRate += sendRate;
+                    tick.DataRecvRate += recvRate;
 
                     EasyProcess e = new EasyProcess()
                     {

@@ -172,6 +172,7 @@ namespace torranor.client.Dialogs
 
             _thread = new WorkingThread(this, d);
             _thread.Start();
+            buttonCancel.Enabled = true;
 
             // The dialog's own message loop drives _timer_Tick, which is what ends this call.
             ShowDialog();
@@ -204,6 +205,15 @@ namespace torranor.client.Dialogs
        
 
 
+
+        /// <summary>
+        /// Asks the run's delegate to stop; it reads Cancel.
+        /// </summary>
+        void buttonCancel_Click(object sender, EventArgs e)
+        {
+            Cancel = true;
+            buttonCancel.Enabled = false;
+        }
 
         /// <summary>
         /// Runs on the UI thread, so it may touch controls. The worker only reaches the locked
@@ -338,8 +348,8 @@ namespace torranor.client.Dialogs
             // buttonCancel
             // 
             this.buttonCancel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.buttonCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.buttonCancel.Enabled = false;
+            this.buttonCancel.Click += new System.EventHandler(this.buttonCancel_Click);
             this.buttonCancel.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.buttonCancel.Location = new System.Drawing.Point(310, 9);
             this.buttonCancel.Name = "buttonCancel";
