@@ -93,7 +93,8 @@ namespace torranor.client
 
         void RefreshNetwork()
         {
-            string selectedId = SelectedProcess() != null ? SelectedProcess().Id : null;
+            UpdateManager.EasyProcess selected = SelectedProcess();
+            string selectedId = selected != null ? selected.Id : null;
 
             listViewProcesses.BeginUpdate();
             listViewProcesses.Items.Clear();
