@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
@@ -28,7 +29,7 @@ namespace torranor.client
         private string _xTitle = string.Empty;
         private string _yTitle = string.Empty;
         /// <summary>
-        /// One colour per series, in the order of the data sets.
+        /// One colour per series, in the order of the data sets; a fourth series starts them over.
         /// </summary>
         private Color[] Colours = new[] { Color.Green, Color.OrangeRed, Color.Yellow };
 
@@ -129,7 +130,8 @@ namespace torranor.client
 
             var maxCount = (int)(ClientRectangle.Width / 10.0);
 
-            foreach (var d in _data)
+            // A slot that SetData has not filled yet is skipped.
+            foreach (var d in _data.Where(s => s != null))
                 for (var i = 0; i < d.Length && i <= maxCount; i++)
                 {
                     var i1 = d[i];
@@ -176,18 +178,21 @@ namespace torranor.client
                 sfMax.LineAlignment = StringAlignment.Near;
                 sfMax.Alignment = StringAlignment.Center;
                 e.Graphics.DrawString(minContent, Font, textBrush, titleRectangleY, sfMax);
+                sfMax.Dispose();
 
                 // min string
                 StringFormat sfMin = new StringFormat(StringFormatFlags.NoClip);
                 sfMin.LineAlignment = StringAlignment.Far;
                 sfMin.Alignment = StringAlignment.Center;
                 e.Graphics.DrawString(maxContent, Font, textBrush, titleRectangleY, sfMin);
+                sfMin.Dispose();
 
                 // x axis
                 StringFormat sfX = new StringFormat(StringFormatFlags.NoClip);
                 sfX.LineAlignment = StringAlignment.Far;
                 sfX.Alignment = StringAlignment.Center;
                 e.Graphics.DrawString(_xTitle, Font, textBrush, titleRectangleX, sfX);
+                sfX.Dispose();
 
                 // y axis
                 StringFormat sfY = new StringFormat(StringFormatFlags.NoClip);
@@ -195,6 +200,7 @@ namespace torranor.client
                 sfY.Alignment = StringAlignment.Center;
                 sfY.FormatFlags = StringFormatFlags.DirectionVertical; // Vertical text
                 e.Graphics.DrawString(_yTitle, Font, textBrush, titleRectangleY, sfY);
+                sfY.Dispose();
             }
         }
 
@@ -250,7 +256,9 @@ namespace torranor.client
             var seriesIndex = 0;
             foreach (var series in _data)
             {
-                DrawSeries(seriesIndex++, e, series, chartRect, min, max);
+                if (series != null)
+                    DrawSeries(seriesIndex, e, series, chartRect, min, max);
+                seriesIndex++;
             }
         }
 
@@ -391,9 +399,9 @@ namespace torranor.client
                     acceptablePoints.Add(new PointF(chartRect.Left + xPosition, chartRect.Top + pointPosition));
             }
 
-            using (Pen highlight = new Pen(Colours[dataIndex],2))
+            using (Pen highlight = new Pen(Colours[dataIndex % Colours.Length],2))
+            using (var path = GetRoundedLine(acceptablePoints.ToArray(), 5.0f))
             {
-                var path = GetRoundedLine(acceptablePoints.ToArray(), 5.0f);
                 e.Graphics.DrawPath(highlight, path);
             }
         }

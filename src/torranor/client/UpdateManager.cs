@@ -168,7 +168,7 @@ namespace torranor.client
 
             List<Stat> _stats = new List<Stat>();
             // Columns are read by position: date, typeId, count.
-            using (SQLiteDataReader reader = GetDataTable(cnn, "select * from stats order by date,typeId desc limit 500"))
+            using (SQLiteDataReader reader = GetDataTable(cnn, "select * from stats order by date desc,typeId desc limit 500"))
             {
                 while (reader.Read())
                 {
@@ -341,9 +341,9 @@ namespace torranor.client
                     // IP
                     string id = reader.GetString(0);
                     int procId = reader.GetInt32(1);
-                    // Byte totals are read as 32-bit ints and throw or wrap past about 2 GB.
-                    int dataSent = reader.GetInt32(2);
-                    int dataRecv = reader.GetInt32(3);
+                    // Byte totals are 64-bit, as they pass 2 GB.
+                    long dataSent = reader.GetInt64(2);
+                    long dataRecv = reader.GetInt64(3);
                     double sendRate = reader.GetDouble(4);
                     double recvRate = reader.GetDouble(5);
                     string host = reader.GetString(6);
@@ -410,8 +410,8 @@ namespace torranor.client
             public UInt32 Port = 0;
             public int ProcId = 0;
             public string IP = string.Empty;
-            public int DataSent = 0;
-            public int DataRecv = 0;
+            public long DataSent = 0;
+            public long DataRecv = 0;
             public double SendRate = 0;
             public double RecvRate = 0;
 
