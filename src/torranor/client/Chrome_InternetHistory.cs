@@ -34,7 +34,7 @@ namespace torranor.client
         {
             DiskUsage = -1;
             // A verbatim string, so both backslashes are part of the name passed to ListFiles.
-            string fileName = @"\\History";
+            string fileName = @"\\History$";
             string basePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Google\Chrome\User Data";
 
             List<string> files = new List<string>();

@@ -57,9 +57,8 @@ namespace torranor.client
         public override void Run(Cleaner.Mode mode, List<Cleaner.CookieExclude> cookieExcludes)
         {
             DiskUsage = -1;
-            // No end anchor here, so "History-journal" and other names starting with "History"
-            // also match and are passed on as databases.
-            String regexfilter = "\\\\History";
+            // Anchored so the "History-journal" companion file is not opened as a database.
+            String regexfilter = "\\\\History$";
 
             String folderToProcess = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             folderToProcess += @"\Google\Chrome\User Data";

@@ -330,7 +330,7 @@ namespace torranor.client
         {
             this.DiskUsage = -1;
 
-            string regexstr = @"\\signons.sqlite";
+            string regexstr = @"\\signons.sqlite$";
 
             // windows 7
             string folder1 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Mozilla\Firefox\Profiles";

@@ -32,6 +32,7 @@ namespace torranor.client
                     System.Diagnostics.Process proc = new System.Diagnostics.Process();
                     proc.StartInfo = si;
                     proc.Start();
+                    proc.Dispose();
 
                     // Counted as deleted once the process starts; a failed start skips this and
                     // leaves it unset.

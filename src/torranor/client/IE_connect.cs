@@ -87,8 +87,10 @@ namespace torranor.client
         {
             DiskUsage = -1;
 
-            // OpenSubKey returns null when the key is absent, so the next line would throw.
+            // OpenSubKey returns null when the key is absent: then there is nothing to count.
             RegistryKey regKey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\TypedURLs", true);
+            if (regKey == null)
+                return;
             String[] auto = regKey.GetValueNames();
 
             ObjectsFound = auto.Length;
@@ -143,6 +145,7 @@ namespace torranor.client
                     // Flag 32 is the value passed to ClearMyTracksByProcess for this item.
                     myProcess.StartInfo.Arguments = "InetCpl.cpl,ClearMyTracksByProcess 32";
                     myProcess.Start();
+                    myProcess.Dispose();
                     // Counted as deleted once the process starts; the outcome of the clearing is
                     // not waited for.
                     ObjectsDeleted = 1;

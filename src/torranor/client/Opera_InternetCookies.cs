@@ -64,9 +64,8 @@ namespace torranor.client
 
         protected void ProcessOperaFile(string file)
         {
-            // File.Open with only a mode opens for read/write with no sharing, so a file held open
-            // elsewhere fails with IOException.
-            using (EndianBinaryReader reader = new EndianBinaryReader(EndianBitConverter.Big, File.Open(file, FileMode.Open)))
+            // Opened for reading only, sharing writes, so a file the browser holds open can be read.
+            using (EndianBinaryReader reader = new EndianBinaryReader(EndianBitConverter.Big, File.Open(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
                 // Header: two 32-bit values, then the byte widths of each record's tag and length
                 // fields. Widths of 2 and 2 mean every record starts with a 2-byte tag and a

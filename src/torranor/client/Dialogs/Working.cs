@@ -227,7 +227,9 @@ namespace torranor.client.Dialogs
 
             if (Steps != -1)
             {
-                if (Step >= Steps)
+                // Step is read once, so the worker cannot advance it between the check and the sum.
+                int step = Step;
+                if (step >= Steps)
                 {
                     progressBar.Value = 100;
                 }
@@ -235,7 +237,7 @@ namespace torranor.client.Dialogs
                 {
                     // The current step counts as under way. Step 0 of 4 gives (0+1)/4*100 = 25,
                     // and step 3 of 4 gives 100.
-                    progressBar.Value = (int)(((double)Step+1) / Steps * 100);
+                    progressBar.Value = (int)(((double)step+1) / Steps * 100);
                 }
             }
             else if (Progress == -1)
