@@ -107,7 +107,10 @@ namespace torranor.client
             titleRectangle.X += offset;
             titleRectangle.Y += offset;
 
-            e.Graphics.DrawString(_text, Font, new SolidBrush(ForeColor), titleRectangle, sf);
+            using (SolidBrush textBrush = new SolidBrush(ForeColor))
+                e.Graphics.DrawString(_text, Font, textBrush, titleRectangle, sf);
+            sf.Dispose();
+            path.Dispose();
 
             if (_image != null)
             {

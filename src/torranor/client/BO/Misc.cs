@@ -41,15 +41,18 @@ namespace torranor.client.BO
 
         static public void SetAutoStart(string keyName, string assemblyLocation)
         {
-            RegistryKey rk = Registry.CurrentUser.CreateSubKey(RUN_LOCATION);
-            rk.SetValue(keyName, assemblyLocation);
+            using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(RUN_LOCATION))
+                rk.SetValue(keyName, assemblyLocation);
         }
 
         static public bool IsAutoStartEnabled(string keyName, string assemblyLocation)
         {
-            RegistryKey rk = Registry.CurrentUser.OpenSubKey(RUN_LOCATION);
-            if (rk == null) return false;
-            string value = (string)rk.GetValue(keyName);
+            string value;
+            using (RegistryKey rk = Registry.CurrentUser.OpenSubKey(RUN_LOCATION))
+            {
+                if (rk == null) return false;
+                value = (string)rk.GetValue(keyName);
+            }
             if (value == null) return false;
             // Autostart counts as enabled only when the stored path matches assemblyLocation
             // exactly.
@@ -58,10 +61,10 @@ namespace torranor.client.BO
 
         static public void UnSetAutoStart(string keyName)
         {
-            RegistryKey rk = Registry.CurrentUser.CreateSubKey(RUN_LOCATION);
             // DeleteValue throws when the value is absent, so call this only when autostart is
             // set.
-            rk.DeleteValue(keyName);
+            using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(RUN_LOCATION))
+                rk.DeleteValue(keyName);
         }
     }
 }
