@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Linq;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
@@ -57,7 +56,7 @@ namespace torranor.client
             // fills it.
             _data = new List<double[]>();
             while (_data.Count < count)
-                _data.Add(null);
+                _data.Add(new double[0]);
         }
 
         /// <summary>
@@ -130,8 +129,7 @@ namespace torranor.client
 
             var maxCount = (int)(ClientRectangle.Width / 10.0);
 
-            // A slot that SetData has not filled yet is skipped.
-            foreach (var d in _data.Where(s => s != null))
+            foreach (var d in _data)
                 for (var i = 0; i < d.Length && i <= maxCount; i++)
                 {
                     var i1 = d[i];
@@ -256,9 +254,7 @@ namespace torranor.client
             var seriesIndex = 0;
             foreach (var series in _data)
             {
-                if (series != null)
-                    DrawSeries(seriesIndex, e, series, chartRect, min, max);
-                seriesIndex++;
+                DrawSeries(seriesIndex++, e, series, chartRect, min, max);
             }
         }
 
