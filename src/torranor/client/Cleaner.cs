@@ -319,7 +319,7 @@ namespace torranor.client
                         }
                         
                         string test = string.Format("select * from {0}", table);
-                        using (System.Data.SQLite.SQLiteDataReader r = SqLiteBase.GetDataTable(sql, test))
+                        using (System.Data.SQLite.SQLiteDataReader r = SqLiteBase.GetDataReader(sql, test))
                         {
                             while (r.Read())
                             {

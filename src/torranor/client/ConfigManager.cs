@@ -240,7 +240,7 @@ namespace torranor.client
                 conn.Open();
 
                 string sql = "select * from cfg where tbl = @tbl and key='def';";
-                using (SQLiteDataReader rdr = GetDataTable(conn, sql, new SQLiteParameter("@tbl", table)))
+                using (SQLiteDataReader rdr = GetDataReader(conn, sql, new SQLiteParameter("@tbl", table)))
                 {
                     if (!rdr.HasRows)
                     {
@@ -329,7 +329,7 @@ namespace torranor.client
                 conn.Open();
 
                 string sql = "select * from cfg where tbl = @tbl;";
-                using (SQLiteDataReader rdr = GetDataTable(conn, sql, new SQLiteParameter("@tbl", table)))
+                using (SQLiteDataReader rdr = GetDataReader(conn, sql, new SQLiteParameter("@tbl", table)))
                 {
                     if (!rdr.HasRows)
                     {

@@ -9,10 +9,8 @@ namespace torranor.client
         /// Returns an open reader. The caller must dispose it and keep conn open until reading is
         /// done.
         /// </summary>
-        public static SQLiteDataReader GetDataTable(SQLiteConnection conn, string sql)
+        public static SQLiteDataReader GetDataReader(SQLiteConnection conn, string sql)
         {
-            DataTable dt = new DataTable();
-
             using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 cmd.CommandText = sql;
@@ -20,7 +18,7 @@ namespace torranor.client
             }
         }
 
-        public static SQLiteDataReader GetDataTable(SQLiteConnection conn, string sql, params SQLiteParameter[] parameters)
+        public static SQLiteDataReader GetDataReader(SQLiteConnection conn, string sql, params SQLiteParameter[] parameters)
         {
             using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
@@ -35,8 +33,6 @@ namespace torranor.client
         /// </summary>
         public static void ExecScalar(SQLiteConnection conn, string sql)
         {
-            DataTable dt = new DataTable();
-
             using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 cmd.CommandText = sql;
@@ -60,7 +56,7 @@ namespace torranor.client
         /// </summary>
         public static bool HasTable(SQLiteConnection conn, string table)
         {
-            using (SQLiteDataReader rdr = GetDataTable(conn, "select * from sqlite_master where name = @name;", new SQLiteParameter("@name", table)))
+            using (SQLiteDataReader rdr = GetDataReader(conn, "select * from sqlite_master where name = @name;", new SQLiteParameter("@name", table)))
             {
                 return rdr.HasRows;
             }

@@ -168,7 +168,7 @@ namespace torranor.client
 
             List<Stat> _stats = new List<Stat>();
             // Columns are read by position: date, typeId, count.
-            using (SQLiteDataReader reader = GetDataTable(cnn, "select * from stats order by date desc,typeId desc limit 500"))
+            using (SQLiteDataReader reader = GetDataReader(cnn, "select * from stats order by date desc,typeId desc limit 500"))
             {
                 while (reader.Read())
                 {
@@ -197,7 +197,7 @@ namespace torranor.client
         private void loadLogs(SQLiteConnection cnn)
         {
             List<EasyLogEntry> _logs = new List<EasyLogEntry>();
-            using (SQLiteDataReader reader = GetDataTable(cnn, "select * from log order by datetime desc limit 500"))
+            using (SQLiteDataReader reader = GetDataReader(cnn, "select * from log order by datetime desc limit 500"))
             {
                 while (reader.Read())
                 {
@@ -242,7 +242,7 @@ namespace torranor.client
 
             // Columns are read by position; a schema change in the service table shifts every
             // field.
-            using (SQLiteDataReader reader = GetDataTable(cnn, "select * from processes"))
+            using (SQLiteDataReader reader = GetDataReader(cnn, "select * from processes"))
             {
                 List<EasyProcess> processes = new List<EasyProcess>();
                 EasyDataTick tick = new EasyDataTick();
@@ -324,7 +324,7 @@ namespace torranor.client
 
         private void loadConnections(SQLiteConnection cnn, Dictionary<int, EasyProcess> processes)
         {
-            using (SQLiteDataReader reader = GetDataTable(cnn, "select * from connections"))
+            using (SQLiteDataReader reader = GetDataReader(cnn, "select * from connections"))
             {
                 List<EasyConnection> connections = new List<EasyConnection>();
 
