@@ -37,15 +37,11 @@ namespace torranor.client
         public List<EasyLogEntry> ListLogEntries()
         {
             List<EasyLogEntry> list = new List<EasyLogEntry>();
-            EasyLogEntry key = null;
             lock (_lock)
             {
-                foreach (EasyLogEntry bytesize in this._logHistory)
+                foreach (EasyLogEntry entry in this._logHistory)
                 {
-
-                    key = new EasyLogEntry(bytesize);
-
-                    list.Add(key);
+                    list.Add(new EasyLogEntry(entry));
                 }
             }
             return list;
@@ -55,15 +51,11 @@ namespace torranor.client
         public List<EasyProcess> ListProcesses()
         {
             List<EasyProcess> list = new List<EasyProcess>();
-            EasyProcess key = null;
             lock (_lock)
             {
-                foreach (EasyProcess bytesize in this._processes)
+                foreach (EasyProcess process in this._processes)
                 {
-
-                    key = new EasyProcess(bytesize);
-
-                    list.Add(key);
+                    list.Add(new EasyProcess(process));
                 }
             }
             return list;
@@ -72,15 +64,11 @@ namespace torranor.client
         public List<EasyConnection> ListConnections()
         {
             List<EasyConnection> list = new List<EasyConnection>();
-            EasyConnection key = null;
             lock (_lock)
             {
-                foreach (EasyConnection bytesize in this._connections)
+                foreach (EasyConnection connection in this._connections)
                 {
-
-                    key = new EasyConnection(bytesize);
-
-                    list.Add(key);
+                    list.Add(new EasyConnection(connection));
                 }
             }
             return list;
@@ -166,7 +154,7 @@ namespace torranor.client
         private void loadStats(SQLiteConnection cnn)
         {
 
-            List<Stat> _stats = new List<Stat>();
+            List<Stat> stats = new List<Stat>();
             // Columns are read by position: date, typeId, count.
             using (SQLiteDataReader reader = GetDataReader(cnn, "select * from stats order by date desc,typeId desc limit 500"))
             {
@@ -183,20 +171,20 @@ namespace torranor.client
                         Type = type,
                         Count = count,
                     };
-                    _stats.Add(s);
+                    stats.Add(s);
                 }
             }
 
             // The whole list is swapped under the lock so readers never see a partly filled one.
             lock (_lock)
             {
-                _statsList = _stats;
+                _statsList = stats;
             }
         }
 
         private void loadLogs(SQLiteConnection cnn)
         {
-            List<EasyLogEntry> _logs = new List<EasyLogEntry>();
+            List<EasyLogEntry> logs = new List<EasyLogEntry>();
             using (SQLiteDataReader reader = GetDataReader(cnn, "select * from log order by datetime desc limit 500"))
             {
                 while (reader.Read())
@@ -226,12 +214,12 @@ namespace torranor.client
                         Message = message,
                     };
 
-                    _logs.Add(c);
+                    logs.Add(c);
                 }
 
                 lock (_lock)
                 {
-                    _logHistory = _logs;
+                    _logHistory = logs;
                 }
                 reader.Close();
             }
