@@ -13,7 +13,7 @@ namespace torranor.client
     {
         /// <summary>
         /// Horizontal distance in pixels between consecutive data points. GetMinMax also divides
-        /// the width by 10 to decide how many points are visible.
+        /// the width by it to decide how many points are visible.
         /// </summary>
         protected const int XSpacing = 10;
         
@@ -127,16 +127,16 @@ namespace torranor.client
         {
             double? _min = null, _max = null;
 
-            var maxCount = (int)(ClientRectangle.Width / 10.0);
+            var maxCount = ClientRectangle.Width / XSpacing;
 
             foreach (var d in _data)
                 for (var i = 0; i < d.Length && i <= maxCount; i++)
                 {
-                    var i1 = d[i];
-                    if (_max == null || i1 > _max)
-                        _max = i1;
-                    if (_min == null || i1 < _min)
-                        _min = i1;
+                    var value = d[i];
+                    if (_max == null || value > _max)
+                        _max = value;
+                    if (_min == null || value < _min)
+                        _min = value;
                 }
 
             min = _min!=null ? (double)_min : 0;
@@ -154,8 +154,8 @@ namespace torranor.client
                 GetMinMax(out  min, out max);
                 // The top label shows the largest value and the bottom label the smallest, both
                 // centred in the left margin.
-                var maxContent = Formatdouble(min);
-                var minContent = Formatdouble(max);
+                var minContent = FormatDouble(min);
+                var maxContent = FormatDouble(max);
 
 
                 Rectangle titleRectangleX = Rectangle.Inflate(ClientRectangle, 0, -5);
@@ -175,14 +175,14 @@ namespace torranor.client
                 StringFormat sfMax = new StringFormat(StringFormatFlags.NoClip);
                 sfMax.LineAlignment = StringAlignment.Near;
                 sfMax.Alignment = StringAlignment.Center;
-                e.Graphics.DrawString(minContent, Font, textBrush, titleRectangleY, sfMax);
+                e.Graphics.DrawString(maxContent, Font, textBrush, titleRectangleY, sfMax);
                 sfMax.Dispose();
 
                 // min string
                 StringFormat sfMin = new StringFormat(StringFormatFlags.NoClip);
                 sfMin.LineAlignment = StringAlignment.Far;
                 sfMin.Alignment = StringAlignment.Center;
-                e.Graphics.DrawString(maxContent, Font, textBrush, titleRectangleY, sfMin);
+                e.Graphics.DrawString(minContent, Font, textBrush, titleRectangleY, sfMin);
                 sfMin.Dispose();
 
                 // x axis
@@ -207,7 +207,7 @@ namespace torranor.client
         /// or more keep their default text, and smaller ones get two decimals, so 3.14159 becomes
         /// "3.14".
         /// </summary>
-        private string Formatdouble(double val)
+        private string FormatDouble(double val)
         {
             if (OnFormat != null)
                 return OnFormat(val);
@@ -371,9 +371,9 @@ namespace torranor.client
                 // Values are scaled against the maximum, and zero or negative values sit on the
                 // baseline. With a height of 100 and a maximum of 50, a value of 25 lands 50
                 // pixels below the top.
-                double catheter = dataPoint > 0 ? dataPoint / max : 0;
-                double total_points = (chartRect.Height * catheter);
-                var pointPosition = chartRect.Height - (int)total_points;
+                double fraction = dataPoint > 0 ? dataPoint / max : 0;
+                double pointHeight = (chartRect.Height * fraction);
+                var pointPosition = chartRect.Height - (int)pointHeight;
 
                 int xPosition = 0;
                 switch (_alignment)
