@@ -1,5 +1,3 @@
-#define SQLITE
-
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
