@@ -33,12 +33,13 @@ namespace torranor.client
         public override void Run(Cleaner.Mode mode, List<Cleaner.CookieExclude> cookieExcludes)
         {
             DiskUsage = -1;
-            // A verbatim string, so both backslashes are part of the name passed to ListFiles.
-            string fileName = @"\\History$";
+            // A verbatim string, so both backslashes reach the regex, which reads them as one
+            // literal backslash before the file name.
+            string regexfilter = @"\\History$";
             string basePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Google\Chrome\User Data";
 
             List<string> files = new List<string>();
-            ListFiles(files, basePath, true, fileName);
+            ListFiles(files, basePath, true, regexfilter);
 
             // visits and keyword_search_terms both refer to rows in urls, so they are processed
             // first and urls last. The same file list is used for all three tables.

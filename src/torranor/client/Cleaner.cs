@@ -38,8 +38,8 @@ namespace torranor.client
             {
                 try
                 {
-                    Microsoft.Win32.RegistryKey test = key.OpenSubKey(path);
-                    return (test != null);
+                    Microsoft.Win32.RegistryKey subKey = key.OpenSubKey(path);
+                    return (subKey != null);
                 }
                 catch
                 {
@@ -318,8 +318,8 @@ namespace torranor.client
                             continue;
                         }
                         
-                        string test = string.Format("select * from {0}", table);
-                        using (System.Data.SQLite.SQLiteDataReader r = SqLiteBase.GetDataReader(sql, test))
+                        string query = string.Format("select * from {0}", table);
+                        using (System.Data.SQLite.SQLiteDataReader r = SqLiteBase.GetDataReader(sql, query))
                         {
                             while (r.Read())
                             {
@@ -348,11 +348,11 @@ namespace torranor.client
                                     // The row is deleted by its key value, so every row sharing
                                     // that value goes in the same statement.
                                     int ordinal = r.GetOrdinal(key);
-                                    string orderKey = r.GetValue(ordinal).ToString();
+                                    string keyValue = r.GetValue(ordinal).ToString();
                                     string q = string.Format("delete from {0} where {1}=@key", table, key);
                                     using (var cmd = new System.Data.SQLite.SQLiteCommand(q, sql))
                                     {
-                                        cmd.Parameters.AddWithValue("@key", orderKey);
+                                        cmd.Parameters.AddWithValue("@key", keyValue);
                                         cmd.ExecuteScalar();
                                     }
                                     ObjectsDeleted++;
@@ -416,8 +416,8 @@ namespace torranor.client
                 {
                     foreach (Cleaner.CookieExclude entry in excludes)
                     {
-                        Regex regex2 = new Regex(@".*" + entry.Domain + @".*");
-                        excluderegexs.Add(regex2);
+                        Regex excludeRegex = new Regex(@".*" + entry.Domain + @".*");
+                        excluderegexs.Add(excludeRegex);
                     }
                 }
 
@@ -429,15 +429,15 @@ namespace torranor.client
                         // still shows in ObjectsFound and DiskUsage but is never deleted.
                         ObjectsFound++;
                         System.IO.FileInfo info = new FileInfo(file);
-                        DiskUsage += (long)info.Length;
+                        DiskUsage += info.Length;
                         // A file that fails, for example because it is locked, is left in place
                         // and the scan goes on. ObjectsDeleted grows only after Delete returns.
                         try
                         {
                             bool skip = false;
-                            foreach (Regex regex3 in excluderegexs)
+                            foreach (Regex excludeRegex in excluderegexs)
                             {
-                                if (regex3.IsMatch(info.FullName) == true)
+                                if (excludeRegex.IsMatch(info.FullName) == true)
                                 {
                                     skip = true;
                                 }

@@ -9,7 +9,7 @@ namespace torranor.client
     {
         public override Cleaner.AppDetector Detector
         {
-            get { return (new Cleaner.IEDetector()) ; }
+            get { return new Cleaner.IEDetector(); }
         }
 
         public override string Name { get { return "Temporary Internet Files"; } }
@@ -30,7 +30,7 @@ namespace torranor.client
     {
         public override Cleaner.AppDetector Detector
         {
-            get { return (new Cleaner.IEDetector()); }
+            get { return new Cleaner.IEDetector(); }
         }
 
         public override string Name { get { return "Browse History"; } }
@@ -51,7 +51,7 @@ namespace torranor.client
     {
         public override Cleaner.AppDetector Detector
         {
-            get { return (new Cleaner.IEDetector()); }
+            get { return new Cleaner.IEDetector(); }
         }
 
         public override string Name { get { return "Internet Cookies"; } }
@@ -72,7 +72,7 @@ namespace torranor.client
     {
         public override Cleaner.AppDetector Detector
         {
-            get { return (new Cleaner.IEDetector()); }
+            get { return new Cleaner.IEDetector(); }
         }
 
         public override string Name { get { return "Recently Typed URLs"; } }
@@ -89,12 +89,12 @@ namespace torranor.client
             RegistryKey regKey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\TypedURLs", true);
             if (regKey == null)
                 return;
-            String[] auto = regKey.GetValueNames();
+            String[] typedUrls = regKey.GetValueNames();
 
-            ObjectsFound = auto.Length;
+            ObjectsFound = typedUrls.Length;
             if (mode == Cleaner.Mode.Clean)
             {
-                foreach (String urlKey in auto)
+                foreach (String urlKey in typedUrls)
                 {
                     // A value that fails to delete is skipped and not counted, so ObjectsDeleted
                     // can be below ObjectsFound.
@@ -121,7 +121,7 @@ namespace torranor.client
     {
         public override Cleaner.AppDetector Detector
         {
-            get { return (new Cleaner.IEDetector()); }
+            get { return new Cleaner.IEDetector(); }
         }
 
         public override string Name { get { return "Saved Passwords"; } }

@@ -26,11 +26,11 @@ namespace torranor.client
         /// </summary>
         public override void Run(Cleaner.Mode mode, List<Cleaner.CookieExclude> cookieExcludes)
         {
-            string cookie_0 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\opera\opera";
-            string cookie_1 = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\opera\opera";
+            string folder_0 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\opera\opera";
+            string folder_1 = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\opera\opera";
 
-            ScanFolder(cookie_0, mode, true, "typed_history.xml");
-            ScanFolder(cookie_1, mode, true, "typed_history.xml");
+            ScanFolder(folder_0, mode, true, "typed_history.xml");
+            ScanFolder(folder_1, mode, true, "typed_history.xml");
         }
     }
 }
